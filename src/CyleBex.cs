@@ -68,6 +68,7 @@ namespace CyleBex
         /// </summary>
         public void Encrypt()
         {
+            _output = null; // no result of an earlier call stands for this one
             if (string.IsNullOrEmpty(_payload)) return;
 
             if (_pskey == null) //default to the masterkey
@@ -81,6 +82,7 @@ namespace CyleBex
         }
         public void Decrypt()
         {
+            _output = null;
             if (string.IsNullOrEmpty(_payload)) return;
             if (_pskey == null) //default to the masterkey
             {

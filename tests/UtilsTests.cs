@@ -61,6 +61,19 @@ namespace CyleBex.Tests
             Assert.Null(Run("", null, false));
             Assert.Null(Run(null, null, true));
             Assert.Null(Run(null, null, false));
+
+            // an empty payload after a call that worked leaves no stale Output
+            Utils utils = new Utils();
+            utils.Payload = _text;
+            utils.Encrypt();
+            utils.Payload = "";
+            utils.Encrypt();
+            Assert.Null(utils.Output);
+            utils.Payload = _text;
+            utils.Encrypt();
+            utils.Payload = "";
+            utils.Decrypt();
+            Assert.Null(utils.Output);
         }
 
         [Fact]
