@@ -146,12 +146,12 @@ namespace CyleBex
                     strOutput = Convert.ToBase64String(sha1.Salt).Substring(0,6) + h;
                     break;
                 case "checkhash":
-                    byte[]bsalt = Convert.FromBase64String(strCipherText.Substring(6));
-                    byte[] bsalt2 = Convert.FromBase64String(strCipherText.Substring(0, 6)+ "==");
+                    byte[]bhash = Convert.FromBase64String(strCipherText.Substring(6));
+                    byte[] bsalt = Convert.FromBase64String(strCipherText.Substring(0, 6)+ "==");
 
-                    CryptoServices.SHA1 sha2 = new CryptoServices.SHA1();
-                    sha2.Salt = bsalt2;
-                    bool comparehash2 = (sha2.GenerateSHA1Hash(strRawText) == strCipherText.Substring(6));
+                    CryptoServices.SHA1 sha1check = new CryptoServices.SHA1();
+                    sha1check.Salt = bsalt;
+                    bool comparehash = (sha1check.GenerateSHA1Hash(strRawText) == strCipherText.Substring(6));
 
                     strOutput = "Hashed Value:\n " + strCipherText.Substring(6);
                     break;
