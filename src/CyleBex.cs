@@ -30,7 +30,7 @@ namespace CyleBex
 
     public class Utils
     {
-        private byte[] _mkx = null;      // cannot store cryptographic secrets in a string
+        private byte[] _masterKey = null; // cannot store cryptographic secrets in a string
         private string _payload = null;  // the user input
         private string _output = null;
         private mkey _mk = null;
@@ -39,7 +39,7 @@ namespace CyleBex
         public Utils()
         {
             _mk = new mkey();
-            _mkx = _mk.Key; // can only use the master key privately
+            _masterKey = _mk.Key; // can only use the master key privately
             _pskey = null;
         }
 
