@@ -93,7 +93,7 @@ namespace CyleBex
                 CryptoOperation("decrypt", _payload, _pskey);
             }
         }
-        private void CryptoOperation(string strOp, string payload, byte[] _ek = null)
+        private void CryptoOperation(string strOp, string payload, byte[] encryptionKey = null)
         {
             string strEV = string.Empty;    // encryption vector
             string strRawText = payload;            // input string
@@ -106,13 +106,13 @@ namespace CyleBex
                 case "encrypt":
                     CryptoServices.AES aesenc = new CryptoServices.AES();   
                     byte[] encvector = aesenc.GenerateEncryptionVector();
-                    if(_ek == null)
+                    if(encryptionKey == null)
                     {
                         aesenc.Key = mks.Key;
                     }
                     else
                     {
-                        aesenc.Key = _ek;
+                        aesenc.Key = encryptionKey;
                     }
                    
                     strEV = aesenc.ByteArrayToString(encvector);
@@ -123,13 +123,13 @@ namespace CyleBex
                     break;
                 case "decrypt":
                     CryptoServices.AES aesdec = new CryptoServices.AES();
-                    if(_ek == null)
+                    if(encryptionKey == null)
                     {
                         aesdec.Key= mks.Key;
                     }
                     else
                     {
-                        aesdec.Key = _ek;
+                        aesdec.Key = encryptionKey;
                     }
 
                     strRawText = Base64Decode(strRawText);
